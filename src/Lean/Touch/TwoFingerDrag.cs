@@ -1,0 +1,32 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace Lean.Touch
+{
+	// This script reports how far the center of the fingers moved on the screen, but only if exactly two fingers are used
+	public class TwoFingerDrag : MonoBehaviour
+	{
+		[System.Serializable] public class DragEvent : UnityEvent<Vector2> {}
+
+		public DragEvent OnFingerDrag;
+
+		protected void Update()
+		{
+			// Get all fingers
+			var fingers = LeanTouch.GetFingers(true, false, 0);
+
+			if (fingers.Count == 2)
+			{
+				// Get the last and current screen centers of the fingers
+				Vector2 oldScreen = LeanGesture.GetLastScreenCenter(fingers);
+				Vector2 newScreen = LeanGesture.GetScreenCenter(fingers);
+
+				// Call the generic event
+				if (OnFingerDrag != null)
+				{
+					OnFingerDrag.Invoke(newScreen - oldScreen);
+				}
+			}
+		}
+	}
+}
