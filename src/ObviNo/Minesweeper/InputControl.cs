@@ -36,7 +36,7 @@ namespace ObviNo.Minesweeper
 
         public void Reveal(Vector2 position)
         {
-            if (globe.State == MineGlobe.GlobeState.active || globe.State == MineGlobe.GlobeState.tutorial)
+            if (globe.State == MineGlobe.GlobeState.active || globe.State == MineGlobe.GlobeState.fresh)
             {
                 int tile;
                 if (IsTile(position, out tile))
@@ -58,7 +58,7 @@ namespace ObviNo.Minesweeper
                     }
                     else if (GameControl.Instance.DoubleTapMode)
                     {
-                        if(globe.GetTileState(tile) == MineTile.State.free)
+                        if(globe.GetTileState(tile) == MineTile.State.covered)
                         {
                             if (m_LastTap == tile && m_LastTap != null && m_TapDelta <= doubleTap)
                             {
@@ -89,7 +89,7 @@ namespace ObviNo.Minesweeper
 
             Debug.LogWarning("Depreciated: double tap feature is controled though reveal");
 
-            if (globe.State == MineGlobe.GlobeState.active || globe.State == MineGlobe.GlobeState.tutorial)
+            if (globe.State == MineGlobe.GlobeState.active || globe.State == MineGlobe.GlobeState.fresh)
             {
                 int tile;
                 if (IsTile(position, out tile))

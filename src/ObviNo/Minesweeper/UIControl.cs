@@ -167,7 +167,7 @@ namespace ObviNo.Minesweeper
             if(result)
             {
                 //if the game has been interacted with
-                if(globe.State != MineGlobe.GlobeState.inactive && globe.State != MineGlobe.GlobeState.victory && !GameControl.Instance.IsInGrace())
+                if(globe.State != MineGlobe.GlobeState.fresh && globe.State != MineGlobe.GlobeState.victory && !GameControl.Instance.IsInGrace())
                 {
                     if(GameControl.Instance.IsPremium() || GameControl.Instance.RequestLife())
                     {
