@@ -17,7 +17,6 @@ namespace UnityEngine
         {
             frameCount++;
             Time.deltaTime = deltaTime;
-            Time.time += deltaTime;
             foreach (Component c in GameObject.ActiveComponents())
                 if (c is MonoBehaviour b && b.gameObject.activeInHierarchy)
                     b.StartIfNeeded();
@@ -101,7 +100,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float time { get; internal set; }
     }
 
     public enum KeyCode { None = 0, Escape = 27 }
@@ -128,8 +126,6 @@ namespace UnityEngine
 
         /// <summary>min inclusive, max exclusive; min when max is not above it.</summary>
         public static int Range(int min, int max) { return max <= min ? min : s_Random.Next(min, max); }
-
-        public static float Range(float min, float max) { return min + (float)s_Random.NextDouble() * (max - min); }
     }
 
     public static class JsonUtility
@@ -141,15 +137,9 @@ namespace UnityEngine
         public static T FromJson<T>(string json) { return JsonSerializer.Deserialize<T>(json, s_Options); }
     }
 
-    /// <summary>The phone's vibration motor: a device, so it only counts and prints.</summary>
+    /// <summary>The phone's vibration motor: a device, so it only prints.</summary>
     public static class Handheld
     {
-        public static int Vibrations { get; private set; }
-
-        public static void Vibrate()
-        {
-            Vibrations++;
-            Console.WriteLine("device: vibrate");
-        }
+        public static void Vibrate() { Console.WriteLine("device: vibrate"); }
     }
 }

@@ -42,7 +42,7 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        /// <summary>Copies the original's GameObject (its components, their fields and its children) under parent.</summary>
+        /// <summary>Copies the original's GameObject (its components and their fields) under parent.</summary>
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
             Component component = original as Component;
@@ -70,8 +70,6 @@ namespace UnityEngine
                     foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         f.SetValue(clone, f.GetValue(c));
             }
-            foreach (Transform child in original.transform.Children)
-                Clone(child.gameObject, t);
             copy.SetActive(original.activeSelf);
             return copy;
         }
@@ -110,9 +108,6 @@ namespace UnityEngine
         }
 
         internal IList<Component> Components { get { return m_Components; } }
-
-        /// <summary>Every GameObject not yet destroyed, in the order they were made.</summary>
-        public static IList<GameObject> All { get { return s_All; } }
 
         internal static List<Component> ActiveComponents()
         {
@@ -207,10 +202,7 @@ namespace UnityEngine
         public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
     }
 
-    public class Behaviour : Component
-    {
-        public bool enabled = true;
-    }
+    public class Behaviour : Component { }
 
     /// <summary>What StartCoroutine returns.</summary>
     public sealed class Coroutine
@@ -366,13 +358,10 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Turns in world space (the only space the scripts use).</summary>
         public void Rotate(Vector3 eulers, Space relativeTo)
         {
-            Quaternion turn = Quaternion.Euler(eulers);
-            if (relativeTo == Space.World)
-                rotation = turn * rotation;
-            else
-                localRotation = localRotation * turn;
+            rotation = Quaternion.Euler(eulers) * rotation;
         }
     }
 }

@@ -23,7 +23,6 @@ namespace UnityEngine
         public Vector3 point;
         public float distance;
         public int triangleIndex;
-        public Collider collider;
     }
 
     public class Camera : Behaviour
@@ -78,7 +77,7 @@ namespace UnityEngine
                     {
                         best = d;
                         found = true;
-                        hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, triangleIndex = i / 3, collider = collider };
+                        hitInfo = new RaycastHit { point = ray.GetPoint(d), distance = d, triangleIndex = i / 3 };
                     }
                 }
             }

@@ -74,9 +74,7 @@ namespace UnityEngine
         }
     }
 
-    public class Collider : Component { }
-
-    public class MeshCollider : Collider
+    public class MeshCollider : Component
     {
         public Mesh sharedMesh { get; set; }
     }
@@ -96,25 +94,18 @@ namespace UnityEngine
 
         public int width { get; private set; }
         public int height { get; private set; }
-        /// <summary>How often Apply sent the pixels to the graphics card.</summary>
-        public int applied { get; private set; }
 
         public void SetPixel(int x, int y, Color color) { m_Pixels[y * width + x] = color; }
         public Color GetPixel(int x, int y) { return m_Pixels[y * width + x]; }
-        public void Apply() { applied++; }
+        public void Apply() { }
     }
 
     /// <summary>A particle effect: it only knows whether it is playing.</summary>
     public class ParticleSystem : Component
     {
         public bool isPlaying { get; private set; }
-        public int plays { get; private set; }
 
-        public void Play()
-        {
-            isPlaying = true;
-            plays++;
-        }
+        public void Play() { isPlaying = true; }
 
         public void Stop() { isPlaying = false; }
         public void Clear() { }
