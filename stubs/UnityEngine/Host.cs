@@ -17,13 +17,9 @@ namespace UnityEngine
         {
             frameCount++;
             Time.deltaTime = deltaTime;
-            foreach (Component c in GameObject.ActiveComponents())
-                if (c is MonoBehaviour b && b.gameObject.activeInHierarchy)
-                    b.StartIfNeeded();
+            GameObject.ForEachScript(b => b.StartIfNeeded());
             GameObject.Broadcast("Update");
-            foreach (Component c in GameObject.ActiveComponents())
-                if (c is MonoBehaviour b && b.gameObject.activeInHierarchy)
-                    b.StepCoroutines();
+            GameObject.ForEachScript(b => b.StepCoroutines());
             GameObject.Broadcast("LateUpdate");
             Input.s_Down.Clear();
         }

@@ -27,10 +27,8 @@ namespace UnityEngine
 
         public static Object FindObjectOfType(Type type)
         {
-            foreach (Component c in GameObject.ActiveComponents())
-                if (type.IsInstanceOfType(c))
-                    return c;
-            return null;
+            Object[] found = FindObjectsOfType(type);
+            return found.Length > 0 ? found[0] : null;
         }
 
         public static Object[] FindObjectsOfType(Type type)
@@ -180,11 +178,14 @@ namespace UnityEngine
         }
 
         /// <summary>Sends a message to every script of every active object, as Unity's player loop does.</summary>
-        internal static void Broadcast(string message)
+        internal static void Broadcast(string message) { ForEachScript(b => b.Send(message)); }
+
+        /// <summary>Every script of the active objects, skipping those an earlier one deactivated.</summary>
+        internal static void ForEachScript(Action<MonoBehaviour> action)
         {
             foreach (Component c in ActiveComponents())
                 if (c is MonoBehaviour b && b.gameObject.activeInHierarchy)
-                    b.Send(message);
+                    action(b);
         }
     }
 
