@@ -101,6 +101,7 @@ namespace Tests
             GameScene s = Game.New();
             Forfeit();
             Click("UI", "EnableSettingMenu", "true");
+            Assert.Equal("IndexOutOfRangeException: Option list only has 3 Options", GameScene.Click("Density", "SetSelected", "9"));
             string[] lines = s.Describe().Split('\n');
             Assert.Contains("Shape: triangle square [hexagon]", lines);
             Assert.Contains("Size: small [medium] large huge collosal", lines);
@@ -195,6 +196,10 @@ namespace Tests
                 Assert.Equal(states, s.MineGlobe.GetStates());
                 Assert.Equal(MineGlobe.GlobeState.active, s.MineGlobe.State);
             }
+            Click("UI", "EnableOptionsMenu", "true");
+            Click("UI", "DoubleTapMode", "true");
+            Assert.Contains("| Double Tap on |", s.Describe());
+            Assert.True(s.Control.DoubleTapMode);
         }
 
         static string[] Lines(string state) => state.Split('\n').Where(l => l.StartsWith("globe") || l.StartsWith("view")).Append(Regex.Match(state, "Time \\d+").Value).ToArray();

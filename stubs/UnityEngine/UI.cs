@@ -1,5 +1,7 @@
 // Stand-in for UnityEngine.UI's controls as components: nothing is drawn, they hold what the scripts
-// set (a colour, a text, a toggle's state).
+// set (a colour, a text, a toggle's state). A toggle calls its onValueChanged when isOn changes.
+using UnityEngine.Events;
+
 namespace UnityEngine.UI
 {
     public class Graphic : MonoBehaviour
@@ -14,6 +16,22 @@ namespace UnityEngine.UI
 
     public class Toggle : MonoBehaviour
     {
-        public bool isOn;
+        public class ToggleEvent : UnityEvent<bool> { }
+
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        bool m_IsOn;
+
+        public bool isOn
+        {
+            get { return m_IsOn; }
+            set
+            {
+                if (m_IsOn == value)
+                    return;
+                m_IsOn = value;
+                onValueChanged.Invoke(value);
+            }
+        }
     }
 }
