@@ -16,8 +16,7 @@ public class Singleton<T> : MonoBehaviour
     {
         get
             {
-                // Once any instance of this T has been destroyed, lookups return null instead of
-                // searching again.
+                // Lookups return null instead of searching while applicationIsQuitting is set.
                 if (applicationIsQuitting)
                 {
                     return null;
@@ -50,8 +49,10 @@ public class Singleton<T> : MonoBehaviour
 
     public void OnDestroy()
     {
-        // Sets the flag on any destroy, not only at quit. After that, Instance stays null for this
-        // T.
-        applicationIsQuitting = true;
+        // Only the cached instance is dropped, so a later lookup finds the one in the new scene.
+        if (_instance == this)
+        {
+            _instance = null;
+        }
     }
 }

@@ -144,6 +144,16 @@ namespace Tests
             GameScene.Tap(p);
             Assert.All(Near(r).Except(bad), n => Assert.Equal(Revealed, s.MineGlobe.GetTileState(n)));
             Assert.Equal(MineGlobe.GlobeState.active, s.MineGlobe.State);
+
+            // Wrong flags (and no right one): a chord that sets off two mines is one defeat.
+            Func<int, int[]> safe = i => Near(i).Where(n => !mines.Contains(n) && s.MineGlobe.GetTileState(n) == Covered).ToArray();
+            int w = Pick(s, Revealed, false, i => MinesNear(s, i) >= 2 && safe(i).Length >= MinesNear(s, i));
+            foreach (int n in safe(w).Concat(Near(w).Where(n => s.MineGlobe.GetTileState(n) == MineTile.State.flagged)).ToArray())
+                s.MineGlobe.Flag(n);
+            GameScene.Tap(Game.TilePixel(s, G, w));
+            GameScene.Tap(Game.TilePixel(s, G, w));
+            Assert.Equal(MineGlobe.GlobeState.exploded, s.MineGlobe.State);
+            Assert.Equal(1, Stats(s).games);
         }
 
         [Fact]

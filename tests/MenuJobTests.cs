@@ -123,6 +123,10 @@ namespace Tests
             Assert.Equal(TileGrid.Shape.triangle, s.MineGlobe.TileShape);
             Click("Popup", "Result", "true");
             Assert.Equal(294, s.MineGlobe.GetStates().Length);
+            // the forfeited game counts for the settings it was played with
+            Assert.Equal(0, Games(s));
+            s.Control.RetriveStats(TileGrid.Shape.triangle, s.MineGlobe.Size, s.MineGlobe.Density, out int triangleGames, out _, out _, out _, out _);
+            Assert.Equal(1, triangleGames);
 
             int[,] tiles = { { 80, 320, 1280, 5120, 20480 }, { 150, 294, 600, 2400, 7776 }, { 92, 272, 812, 2432, 7292 } };
             for (int shape = 0; shape < 3; shape++)
@@ -200,6 +204,12 @@ namespace Tests
             Click("UI", "DoubleTapMode", "true");
             Assert.Contains("| Double Tap on |", s.Describe());
             Assert.True(s.Control.DoubleTapMode);
+
+            // Rebuilding a lost cube for the other shape records no second loss.
+            s.MineGlobe.Reveal(s.MineGlobe.GetMines()[0]);
+            Click("UI", "SpherizedCube", "true");
+            Assert.Equal(MineGlobe.GlobeState.exploded, s.MineGlobe.State);
+            Assert.Equal(1, Games(s));
         }
 
         static string[] Lines(string state) => state.Split('\n').Where(l => l.StartsWith("globe") || l.StartsWith("view")).Append(Regex.Match(state, "Time \\d+").Value).ToArray();

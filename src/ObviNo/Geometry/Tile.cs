@@ -71,7 +71,7 @@ namespace ObviNo.Geometry {
             // than once.
             if (tile == this)
                 return;
-            for (int i = 0; i < m_Neighbours; i++) {
+            for (int i = 0; i < m_TileIndex; i++) {
                 if (tiles[i] == tile)
                     return;
             }

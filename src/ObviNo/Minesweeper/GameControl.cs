@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using ObviNo.Geometry;
 using ObviNo.Monetization;
 using ObviNo.Generation;
@@ -176,7 +177,9 @@ namespace ObviNo.Minesweeper {
 				m_SpherizedCube = spherized;
 				if (globe.TileShape == TileGrid.Shape.square){
 					SaveGameState();
+					blockStats = true;
 					LoadGameState();
+					blockStats = false;
 				}
 			}
 		}
@@ -303,7 +306,7 @@ namespace ObviNo.Minesweeper {
 		}
 
 		public void SaveGamePrefrences() {
-			Prefrences prefrences = new Prefrences(m_Lives, m_DoubleTapMode, m_TwoFingerMode, m_ShowHints, m_GameLossWarning, m_PremiumMode, m_NextLife.ToString(), m_BatterySaver, m_HapticFeedback, m_SpherizedCube);
+			Prefrences prefrences = new Prefrences(m_Lives, m_DoubleTapMode, m_TwoFingerMode, m_ShowHints, m_GameLossWarning, m_PremiumMode, m_NextLife.ToString(CultureInfo.InvariantCulture), m_BatterySaver, m_HapticFeedback, m_SpherizedCube);
 			string path = Application.persistentDataPath + Path.DirectorySeparatorChar + "GamePref.dat";
 			string jsonString = JsonUtility.ToJson(prefrences);
 			var f = File.Create(path);
@@ -323,7 +326,7 @@ namespace ObviNo.Minesweeper {
 				m_GameLossWarning = prefrences.gameLossWarning;
 				m_PremiumMode = prefrences.premiumMode;
 				m_SpherizedCube = prefrences.spherizedCube;
-				m_NextLife = Convert.ToDateTime(prefrences.nextLife);
+				m_NextLife = Convert.ToDateTime(prefrences.nextLife, CultureInfo.InvariantCulture);
 				m_HapticFeedback = prefrences.hapticFeedback;
 				BatterySaverMode(prefrences.batterySaver);
 				if (m_PremiumMode) {addsButton.SetActive(false);}

@@ -468,8 +468,11 @@ namespace ObviNo.Minesweeper
                 if (m_Tiles[tile].IsMine)
                 {
                     m_Tiles[tile].RevealTile();
-                    m_Detonation = Detonate(tile);
-                    StartCoroutine(m_Detonation);
+                    if (m_State != GlobeState.exploded)
+                    {
+                        m_Detonation = Detonate(tile);
+                        StartCoroutine(m_Detonation);
+                    }
                 }
                 else
                 {

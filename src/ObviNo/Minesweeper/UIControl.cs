@@ -38,6 +38,7 @@ namespace ObviNo.Minesweeper
         TileGrid.Shape selectedShape;
         MineGlobe.GlobeSize selectedSize;
         MineGlobe.MineDensity selectedDensity;
+        bool switchPending;
 
         [SerializeField]
         ConformationPopup conformation;
@@ -195,6 +196,15 @@ namespace ObviNo.Minesweeper
 
         void ResetAction()
         {
+            // The chosen settings replace the globe's only now, after the forfeit is recorded
+            // under the ones played.
+            if(switchPending)
+            {
+                globe.TileShape = selectedShape;
+                globe.Size = selectedSize;
+                globe.Density = selectedDensity;
+                switchPending = false;
+            }
             GameControl.Instance.ResetTime();
             timeDisplay.text = "0";
             globe.CreateNewMineGlobe();
@@ -205,9 +215,7 @@ namespace ObviNo.Minesweeper
 
         public void SwitchReset()
         {
-            globe.TileShape = selectedShape;
-            globe.Size = selectedSize;
-            globe.Density = selectedDensity;
+            switchPending = true;
             ResetRequestResult(true, false);
         }
 
