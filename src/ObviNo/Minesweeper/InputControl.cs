@@ -124,7 +124,7 @@ namespace ObviNo.Minesweeper
                         tile = Mathf.FloorToInt(hit.triangleIndex / 2f);
                         return true;
                     case TileGrid.Shape.triangle:
-                        tile = Mathf.FloorToInt(hit.triangleIndex);
+                        tile = hit.triangleIndex;
                         return true;
                     case TileGrid.Shape.hexagon:
                         if (hit.triangleIndex < 36)
@@ -147,9 +147,7 @@ namespace ObviNo.Minesweeper
         {
             if(!GameControl.Instance.TwoFingerMode)
             {
-                float x = deltaPosition.x;
-                float y = deltaPosition.y;
-                Vector3 p = camera.ScreenToWorldPoint(new Vector3(Screen.width / 2f + x, Screen.height / 2f + y, -this.camera.transform.position.z - globe.Scale));
+                Vector3 p = camera.ScreenToWorldPoint(new Vector3(Screen.width / 2f + deltaPosition.x, Screen.height / 2f + deltaPosition.y, -this.camera.transform.position.z - globe.Scale));
                 globe.transform.Rotate(Quaternion.FromToRotation(-Vector3.forward, p.normalized).eulerAngles, Space.World);
                 if (globe.TileShape == TileGrid.Shape.square) Zoom(1f);
             }            
@@ -159,9 +157,7 @@ namespace ObviNo.Minesweeper
         {
             if(GameControl.Instance.TwoFingerMode)
             {
-                float x = deltaPosition.x;
-                float y = deltaPosition.y;
-                Vector3 p = camera.ScreenToWorldPoint(new Vector3(Screen.width / 2f + x, Screen.height / 2f + y, -this.camera.transform.position.z - globe.Scale));
+                Vector3 p = camera.ScreenToWorldPoint(new Vector3(Screen.width / 2f + deltaPosition.x, Screen.height / 2f + deltaPosition.y, -this.camera.transform.position.z - globe.Scale));
                 globe.transform.Rotate(Quaternion.FromToRotation(-Vector3.forward, p.normalized).eulerAngles, Space.World);
                 if (globe.TileShape == TileGrid.Shape.square) Zoom(1f);
             }
@@ -169,11 +165,11 @@ namespace ObviNo.Minesweeper
 
         public void Zoom(float magnitude)
         {
-            float cameraDepth = -((camera.transform.position.z)) - globe.Scale * 0.8f;   //converts screenPosition to worldDepth, assumes globes face its center
+            float cameraDepth = -camera.transform.position.z - globe.Scale * 0.8f;   //converts screenPosition to worldDepth, assumes globes face its center
             float dx = cameraDepth * magnitude;                                                                             //the amount by which the camera postion willl be modified, assumes globes position is zero
 
-            float maxD = globe.Scale / Mathf.Tan(camera.fieldOfView * camera.aspect * 0.017453292f / 4f);                                 //the maximum distance away from the globe
-            float radius = globe.GetRadius(new Vector3(0f, 0f, -1f)) * 1.25f;
+            float maxD = globe.Scale / Mathf.Tan(camera.fieldOfView * camera.aspect * Mathf.Deg2Rad / 4f);                                 //the maximum distance away from the globe
+            float radius = globe.GetRadius(Vector3.back) * 1.25f;
             float totalZoom = -Mathf.Clamp(dx + globe.Scale * 0.8f, radius, maxD);
             camera.transform.position = new Vector3(0f, 0f, totalZoom);                                                                    //position the camera
         }
