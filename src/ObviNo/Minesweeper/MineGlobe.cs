@@ -387,8 +387,6 @@ namespace ObviNo.Minesweeper
         private void UpdateMeshUV()
         {
             Vector2[] uv = m_Mesh.uv4;
-            // Derived from the size of tile 0 (corner to centre), but the value is not used below.
-            float scale = 1f / (m_Tiles[0].tile.corners[0].vector - m_Tiles[0].tile.vector).magnitude / 10;
             for (int i = 0; i < m_Tiles.Count; i++)
             {
 
@@ -396,7 +394,7 @@ namespace ObviNo.Minesweeper
                 m_Tiles[i].Neighbours = neighbours;
                 // Maps a neighbour count from 0 to 15 onto a 4x4 atlas of number glyphs, aiming at
                 // the cell centre. For example, 5 mines gives (1,1)/4 + 0.125 = (0.375, 0.375).
-                Vector2 loc = new Vector2(neighbours % 4, Mathf.Floor(neighbours / 4)) / 4+ new Vector2(0.125f,0.125f);
+                Vector2 loc = new Vector2(neighbours % 4, neighbours / 4) / 4+ new Vector2(0.125f,0.125f);
                 switch (m_Shape)
                 {
                     case TileGrid.Shape.square:
@@ -529,7 +527,7 @@ namespace ObviNo.Minesweeper
             {
                 m_Tiles[id].RevealTile();
                 m_Revealed++;
-                m_Color.SetPixel(id % 256, Mathf.FloorToInt(id / 256), revealedColor);
+                m_Color.SetPixel(id % 256, id / 256, revealedColor);
                 if (m_Tiles[id].Neighbours == 0)
                 {
                     for (int i = 0; i < m_Tiles[id].tile.neighbours; i++)
@@ -603,7 +601,7 @@ namespace ObviNo.Minesweeper
             m_ExplotionAnimation = ExplotionAnimation();
             StartCoroutine(m_ExplotionAnimation);
 
-            int yeild = 0;
+            int expanded = 0;
             int distance = 1;
 
             // This loop ends only once every mine has been queued. It relies on the grid being
@@ -614,7 +612,7 @@ namespace ObviNo.Minesweeper
 
                 for (int i = 0; i < nextCheck.Count; i++)
                 {
-                    yeild++;
+                    expanded++;
                     for (int n = 0; n < m_Tiles[nextCheck[i]].tile.neighbours; n++)
                     {
                         int id = m_Tiles[nextCheck[i]].tile.tiles[n].id;
@@ -630,9 +628,9 @@ namespace ObviNo.Minesweeper
                     }
                     // Yields after about every 10 expanded tiles, so the search on large grids is
                     // spread over several frames.
-                    if (yeild > 10)
+                    if (expanded > 10)
                     {
-                        yeild = 0;
+                        expanded = 0;
                         yield return null;
                     }
                 }
@@ -751,7 +749,7 @@ namespace ObviNo.Minesweeper
             // Stopping the pooled system restarts it, so a reused particle system jumps to the new
             // tile.
             m_ExplotionPool[pool].Stop();
-            m_Color.SetPixel(index % 256, Mathf.FloorToInt(index / 256), mineColor);
+            m_Color.SetPixel(index % 256, index / 256, mineColor);
             m_ExplotionPool[pool].transform.localPosition = m_Tiles[index].tile.vector;
             // The explosion is turned to face outward along the sphere normal at the tile.
             m_ExplotionPool[pool].transform.localRotation = Quaternion.FromToRotation(Vector3.up, m_Tiles[index].tile.vector);
@@ -783,12 +781,12 @@ namespace ObviNo.Minesweeper
                 if (m_Tiles[tile].Flagged)
                 {
                     m_Flagged++;
-                    m_Color.SetPixel(tile % 256, Mathf.FloorToInt(tile / 256), markedColor);
+                    m_Color.SetPixel(tile % 256, tile / 256, markedColor);
                 }
                 else
                 {
                     m_Flagged--;
-                    m_Color.SetPixel(tile % 256, Mathf.FloorToInt(tile / 256), hidenColor);
+                    m_Color.SetPixel(tile % 256, tile / 256, hidenColor);
                 }
                 m_Color.Apply();
                 if (GameControl.Instance.HapticFeedback == true)
