@@ -118,7 +118,7 @@ namespace ObviNo.Generation {
 			return grid;
 		}
 
-		private static void AddCorner(int index, int gridSize, TileGrid grid, int x, int y, int z, bool spherified) {
+		private static void AddCorner(int index, int gridSize, TileGrid grid, int x, int y, int z, bool spherized) {
 			if (x == 0 || x == gridSize) {
 				if (y == 0 || y == gridSize) {
 					if (z == 0 || z == gridSize) {
@@ -133,7 +133,7 @@ namespace ObviNo.Generation {
 				grid.corners[index].edgeCount = 4;
 			} 
 
-			if (spherified) {
+			if (spherized) {
 				Vector3 v = new Vector3(x,y,z) * 2f / gridSize - Vector3.one; 
 				float x2 = v.x * v.x;
 				float y2 = v.y * v.y;

@@ -20,14 +20,14 @@ namespace ObviNo.Minesweeper
             EventManager.OnReset += Disable;
         }
         
-		public void Victory(int t, bool tRec, int c, bool cRec)
+		public void Victory(int time, bool timeRecord, int consecutive, bool consecutiveRecord)
 		{
-			time.text = t.ToString();
-			consecutive.text = c.ToString();
+			this.time.text = time.ToString();
+			this.consecutive.text = consecutive.ToString();
 
 			this.gameObject.SetActive(true);
-			timeRecord.SetActive(tRec);
-			consecutiveRecord.SetActive(cRec);
+			this.timeRecord.SetActive(timeRecord);
+			this.consecutiveRecord.SetActive(consecutiveRecord);
 		}
 
 		void Disable()
