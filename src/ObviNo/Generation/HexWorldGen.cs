@@ -37,7 +37,7 @@ namespace ObviNo.Generation
                 // The triangles must be set after the vertices, and RecalculateNormals needs both.
                 // Any edge count other than 6 gets the five-corner layout, which needs at least 5
                 // vertices.
-                mesh.triangles = GetTriangles((int)tileGrid.tiles[i].edgeCount);
+                mesh.triangles = GetTriangles(tileGrid.tiles[i].edgeCount);
                 mesh.RecalculateNormals();
                 GameObject g = new GameObject("Tile " + i);
                 g.AddComponent<MeshFilter>().mesh = mesh;

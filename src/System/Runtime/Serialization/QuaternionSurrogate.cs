@@ -34,8 +34,7 @@ namespace System.Runtime.Serialization
             quat.y = (float)info.GetValue("y", typeof(float));
             quat.z = (float)info.GetValue("z", typeof(float));
             quat.w = (float)info.GetValue("w", typeof(float));
-            obj = quat;
-            return obj;
+            return quat;
         }
     }
 }
