@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs 1 to 8 of jobs.md, played through the example's game scene.</summary>
+    /// <summary>Play on the globe (reveal, flag, chord, lose, win, gestures), through the example's game scene.</summary>
     public class GameJobTests
     {
         const MineTile.State Covered = MineTile.State.covered, Revealed = MineTile.State.revealed;
