@@ -122,7 +122,7 @@ namespace ObviNo.Minesweeper {
 
 		private MineGlobe globe;
 		private Statistics m_Stats = new Statistics(3,5,3);
-		private ObviNo.Monetization.Purchaser m_Store;
+		private Purchaser m_Store;
 		private uint m_Lives = 3;
 		private float m_Time;
 		private bool blockStats = false;
